@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Xml;
 using Microsoft.Win32;
 using PrileVex.Finance.Common;
 using Xunit;
@@ -13,6 +14,11 @@ namespace YGStatementLib.Tests
     public class StatementLibTests
     {
         private const string ClsidKey = "CLSID\\{F4E3E707-717B-4AA6-B45F-9879A9DCBB32}";
+        private const string ParamXml = "<Param><Year>2026</Year><Month>12</Month></Param>";
+        private const string ModuleFalseText = "方法名称为空! sFuncName is empty.";
+
+        // 报表模块替身的 dll 在测试程序旁边；xunit 会影子复制程序集，所以用 BaseDirectory
+        private static readonly string sModulePath = AppDomain.CurrentDomain.BaseDirectory;
 
         [Fact]
         public void RegisterFunction_RewritesStaleCodeBase_AndCreatesNoKey()
@@ -59,6 +65,41 @@ namespace YGStatementLib.Tests
             string sLog = File.ReadAllText(sLogFile);
             Assert.Contains("参数sFuncName为：GetReport", sLog);
             Assert.DoesNotContain("OLD", sLog);
+        }
+
+        [Fact]
+        public void CallStatementFunc_ReturnsModuleAnswer()
+        {
+            string sError;
+            Assert.True(new StatementLib().CallStatementFunc(sModulePath, "GetReport", ParamXml, out sError));
+            Assert.Equal("GetReport:Year=2026;Month=12;", sError);
+
+            Assert.False(new StatementLib().CallStatementFunc(sModulePath, "", ParamXml, out sError));
+            Assert.Equal(ModuleFalseText, sError);
+        }
+
+        [Fact]
+        public void CallStatementFunc_WhenModuleThrows_ReportsInnerException()
+        {
+            string sXmlError = Assert.Throws<XmlException>(() => new XmlDocument().LoadXml("<Param>")).Message;
+            string sError;
+
+            Assert.False(new StatementLib().CallStatementFunc(sModulePath, "GetReport", "<Param>", out sError));
+            Assert.Contains("InnerException Message:" + sXmlError, sError);
+        }
+
+        [Fact]
+        public void CallStatementNewFunc_PutsResultInParam()
+        {
+            string Param;
+            string sError;
+            Assert.True(new StatementLib().CallStatementNewFunc(sModulePath, "GetReport", ParamXml, out Param, out sError));
+            Assert.Equal("GetReport:Year=2026;Month=12;", Param);
+            Assert.Equal("", sError);
+
+            Assert.False(new StatementLib().CallStatementNewFunc(sModulePath, "", ParamXml, out Param, out sError));
+            Assert.Equal("", Param);
+            Assert.Equal(ModuleFalseText, sError);
         }
     }
 }
