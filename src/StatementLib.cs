@@ -99,7 +99,7 @@ namespace YGStatementLib
                     errStr.AppendFormat("InnerException Source:{0}{1}", ert.InnerException.Source, System.Environment.NewLine);
                     errStr.AppendFormat("InnerExcepton StackTrace:{0}{1}", ert.InnerException.StackTrace, System.Environment.NewLine);
                 }
-                errStr.AppendFormat("FileStr = " + FileStr);
+                errStr.AppendFormat("FileStr = {0}", FileStr);
                 sError = errStr.ToString();
                 return false;
             }
@@ -165,7 +165,9 @@ namespace YGStatementLib
                        
                         subKey.SetValue("CodeBase", thisCodeBase);
                     }
+                    subKey.Close();
                 }
+                regKey.Close();
             }
             catch (System.Exception)
             {
