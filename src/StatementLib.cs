@@ -59,9 +59,9 @@ namespace YGStatementLib
                 //加载DLL :PrileVex.Finance.Client.Statement.dll
                 Assembly DLL = Assembly.LoadFrom(FileStr);
                 //根据类型创建对象
-                Type Type_ycfrmReportMain = DLL.GetType("PrileVex.Finance.Client.Statement.TCallSMFuctionProtalCtrl", true);
+                Type Type_TCallSMFuctionProtalCtrl = DLL.GetType("PrileVex.Finance.Client.Statement.TCallSMFuctionProtalCtrl", true);
                 //调用函数
-                MethodInfo methodInfo = Type_ycfrmReportMain.GetMethod("CallSMFunction");
+                MethodInfo methodInfo = Type_TCallSMFuctionProtalCtrl.GetMethod("CallSMFunction");
                 object[] par = new object[4];
                 par[0] = sPath;
                 par[1] = sFuncName;
@@ -69,8 +69,8 @@ namespace YGStatementLib
                 // The fourth slot is left null for the invoked method to fill as an out or ref
                 // argument. Reflection copies that value back into par, so par[3] is only read
                 // after Invoke returns.
-                bool b = Convert.ToBoolean(methodInfo.Invoke(Activator.CreateInstance(Type_ycfrmReportMain), par));
-                if (!b)
+                bool bSuccess = Convert.ToBoolean(methodInfo.Invoke(Activator.CreateInstance(Type_TCallSMFuctionProtalCtrl), par));
+                if (!bSuccess)
                 {
                     sError = par[3].ToString();
                     return false;
